@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WorldCanvas : MonoBehaviour
+{
+    public void redirectExitPlace() {
+        FindObjectOfType<SceneMediator>().exitPlace();
+    }
+}
