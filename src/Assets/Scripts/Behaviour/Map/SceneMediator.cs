@@ -9,7 +9,7 @@ public class SceneMediator : MonoBehaviour
 
     private GameObject[] MapRootObjects;
     [SerializeField] private PlayerInfo info;
-    private string path = "D:/Unity Game Development/GTest1-BMB/Assets/Scripts/Tests/";
+    [SerializeField] private string path = "D:/Unity Game Development/GTest1-BMB/Assets/Scripts/Tests/";
 
     private struct MapInfo 
     {
