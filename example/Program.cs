@@ -5,6 +5,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.UI;
 
 // Plays the game from typed commands, one a line; a frame runs after each (see README).
 public static class Program
@@ -138,7 +139,12 @@ public static class Commands
         Console.WriteLine("buttons: " + string.Join(", ", buttons));
         var rows = Rows();
         for (int i = 0; i < rows.Count; i++)
-            Console.WriteLine($"row {i + 1} in {rows[i].transform.parent.name}: {rows[i].itemText.text} x{rows[i].quantity}{(rows[i].itemText.text == "" ? "" : $" value {rows[i].valueText.text}")}");
+        {
+            var row = rows[i];
+            bool selected = !((Image)Game.Get(row, "buttonImage")).color.Equals(Game.Get(row, "defaultColour"));
+            string item = row.referencedItem ? $" x{row.quantity} value {row.valueText.text}" : "";
+            Console.WriteLine($"row {i + 1} in {row.transform.parent.name}: {row.itemText.text}{item}{(selected ? " (selected)" : "")}");
+        }
         var dropdown = Game.TradeDropdown;
         if (dropdown && dropdown.gameObject.activeInHierarchy)
             Console.WriteLine($"trade with: {string.Join(", ", dropdown.options.Select((o, i) => $"{i} {o.text}"))}; picked {dropdown.value}");

@@ -26,6 +26,7 @@ public class Port : MonoBehaviour
             Ship ship = shipInventory.shipContents[i];
             if (ship.shipClass != ShipClass.ferry) continue;
             shipInventory.RemoveShip(ship);
+            i--;
             ferryInventory.AddShip(ship);
         }
     }
