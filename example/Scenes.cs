@@ -289,7 +289,12 @@ public static class Game
     // name, value, name, value...: a serialized field as Unity's loader sets it
     public static void Set(object target, params object[] fields)
     {
-        for (int i = 0; i < fields.Length; i += 2) Field(target, (string)fields[i]).SetValue(target, fields[i + 1]);
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            var field = Field(target, (string)fields[i]);
+            if (!field.IsPublic && !field.IsDefined(typeof(SerializeField))) throw new FieldAccessException(field.Name + " is not serialized");
+            field.SetValue(target, fields[i + 1]);
+        }
     }
 
     public static object Get(object target, string name) => Field(target, name).GetValue(target);

@@ -40,6 +40,7 @@ public class MapCameraController : MonoBehaviour
     private void handleZoom() 
     {
         boundaryZoom();
+        scrollZoom();
         mainCamera.fieldOfView = Mathf.Clamp(mainCamera.fieldOfView, maxZoom, minZoom);
         RenderCam.fieldOfView = mainCamera.fieldOfView + 7.5f;
     }
