@@ -214,7 +214,7 @@ public static class Game
     static void MakePort(string name, float x, float z, Vector3 land, Vector3 sea, string own, string ferry1, string ferry2, string foreign)
     {
         var port = Make("Port", null, x, 0, z);
-        Place(port, name, destinationTypes.port);
+        Place(port, name, destinationTypes.port, "Town");
         var ships = Add<Inventory>(Make("Ships", port), "inventoryType", InventoryType.ship);
         var ferries = Add<Inventory>(Make("Ferries", port), "inventoryType", InventoryType.ship);
         var landSpawn = Make("LandSpawn", port, land.x, 0, land.z);

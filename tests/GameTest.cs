@@ -34,7 +34,6 @@ public abstract class GameTest : IDisposable
         Host.MoveCursor(500, 350);
     }
 
-    protected static T Find<T>(string name) where T : Component => UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name);
     protected static Destination Place(string name) => UnityEngine.Object.FindObjectsOfType<Destination>().First(d => d.GetName() == name);
     protected static void ClickPlace(string name, int frames = 250)
     {

@@ -15,7 +15,6 @@ namespace UnityEngine
         public static Vector2 up => new(0, 1);
         public static Vector2 operator *(float f, Vector2 v) => new(v.x * f, v.y * f);
         public static Vector2 operator *(Vector2 v, float f) => f * v;
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     [Serializable]
@@ -103,7 +102,6 @@ namespace UnityEngine
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => From(a.Num * b.Num);
         public static Vector3 operator *(Quaternion q, Vector3 v) => Vector3.From(N.Vector3.Transform(v.Num, q.Num));
-        public override string ToString() => $"({x:F5}, {y:F5}, {z:F5}, {w:F5})";
 
         N.Quaternion Num => new(x, y, z, w);
         static Quaternion From(N.Quaternion q) => new(q.X, q.Y, q.Z, q.W);
@@ -155,12 +153,10 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new(1, 1, 1);
-        public static Color black => new(0, 0, 0);
         public static Color cyan => new(0, 1, 1);
         public static Color magenta => new(1, 0, 1);
         public static Color green => new(0, 1, 0);
         public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
     public struct Ray

@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
         public int GetInstanceID() => id;
-        public override string ToString() => name;
         public override bool Equals(object other) => other is Object o && this == o;
         public override int GetHashCode() => id;
 

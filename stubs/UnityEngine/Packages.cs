@@ -12,14 +12,9 @@ namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; private set; }
         public event Action<AsyncOperation> completed;
 
-        internal void Complete()
-        {
-            isDone = true;
-            completed?.Invoke(this);
-        }
+        internal void Complete() => completed?.Invoke(this);
     }
 
     // serialized fields: primitives, enums, strings, [Serializable] structs; an Object as {"instanceID":N}
