@@ -37,17 +37,17 @@ namespace UnityEngine
         // ---- scenes ----
         public static void RegisterScene(string name, Action build) => sceneBuilders[name] = build;
 
-        internal static Scene LoadScene(string name, bool additive)
+        internal static void LoadScene(string name, bool additive)
         {
             if (!sceneBuilders.TryGetValue(name, out var build))
             {
                 Debug.LogError($"Scene '{name}' couldn't be loaded because it has not been added to the build settings");
-                return default;
+                return;
             }
             var previous = active;
             if (!additive)
             {
-                foreach (var go in objects.Where(g => g.scene != keep && g.transform.parent is null).ToList()) Destroy(go);
+                foreach (var go in scenes.SelectMany(Roots).ToList()) Destroy(go);
                 scenes.Clear();
             }
             var scene = new SceneData { name = name };
@@ -59,7 +59,6 @@ namespace UnityEngine
             finally { deferring--; building = null; }
             foreach (var c in components.ToList()) Refresh(c);
             if (!additive) SceneManager.RaiseActiveSceneChanged(new Scene { data = previous }, new Scene { data = scene });
-            return new Scene { data = scene };
         }
 
         internal static AsyncOperation UnloadScene(string name)
@@ -68,12 +67,14 @@ namespace UnityEngine
             var scene = scenes.FirstOrDefault(s => s.name == name);
             nextFrame.Add(() =>
             {
-                foreach (var go in objects.Where(g => g.scene == scene && g.transform.parent is null).ToList()) Destroy(go);
+                foreach (var go in Roots(scene)) Destroy(go);
                 scenes.Remove(scene);
                 operation.Complete();
             });
             return operation;
         }
+
+        internal static List<GameObject> Roots(SceneData scene) => objects.Where(g => g.scene == scene && g.transform.parent is null).ToList();
 
         // ---- lifecycle ----
         internal static void Send(Component c, string message, params object[] args)

@@ -79,11 +79,7 @@ namespace UnityEngine.SceneManagement
     {
         internal Host.SceneData data;
         public string name => data?.name;
-        public GameObject[] GetRootGameObjects()
-        {
-            var scene = data;
-            return Host.objects.Where(g => g.scene == scene && g.transform.parent is null).ToArray();
-        }
+        public GameObject[] GetRootGameObjects() => Host.Roots(data).ToArray();
     }
 
     public static class SceneManager
