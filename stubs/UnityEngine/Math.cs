@@ -141,8 +141,8 @@ namespace UnityEngine
             }
             static float Fade(float t) => t * t * t * (t * (t * 6 - 15) + 10);
             float u = Fade(fx), v = Fade(fy);
-            float bottom = Corner(0, 0) + (Corner(1, 0) - Corner(0, 0)) * u;
-            float top = Corner(0, 1) + (Corner(1, 1) - Corner(0, 1)) * u;
+            float c00 = Corner(0, 0), c01 = Corner(0, 1);
+            float bottom = c00 + (Corner(1, 0) - c00) * u, top = c01 + (Corner(1, 1) - c01) * u;
             return Clamp((bottom + (top - bottom) * v) * 0.7071f + 0.5f, 0, 1);
         }
     }

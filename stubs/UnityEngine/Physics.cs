@@ -6,11 +6,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool enabled = true;
         public bool isTrigger;
-        internal virtual (Vector3 min, Vector3 max) Bounds() => (transform.position, transform.position);
+        internal abstract (Vector3 min, Vector3 max) Bounds();
 
         internal Rigidbody attachedRigidbody
         {
@@ -127,8 +127,9 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
+                    if (!a.isTrigger && !b.isTrigger) continue;
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if ((a.isTrigger || b.isTrigger) && (ra || rb) && ra != rb && Overlap(a.Bounds(), b.Bounds())) now.Add((a, b));
+                    if ((ra || rb) && ra != rb && Overlap(a.Bounds(), b.Bounds())) now.Add((a, b));
                 }
             foreach (var pair in now) Send(pair, contacts.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
             foreach (var pair in contacts.Where(p => !now.Contains(p) && p.Item1 && p.Item2)) Send(pair, "OnTriggerExit");
