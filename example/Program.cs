@@ -87,7 +87,10 @@ public static class Commands
     }
 
     // the shown list rows, in the order of their lists
-    static List<InventoryItem> Rows() => UnityEngine.Object.FindObjectsOfType<InventoryItem>().ToList();
+    public static List<InventoryItem> Rows() => UnityEngine.Object.FindObjectsOfType<InventoryItem>().ToList();
+
+    // a selected row shows another colour than its default
+    public static bool Selected(InventoryItem row) => !((Image)Game.Get(row, "buttonImage")).color.Equals(Game.Get(row, "defaultColour"));
 
     static void ClickRow(int number)
     {
@@ -141,9 +144,8 @@ public static class Commands
         for (int i = 0; i < rows.Count; i++)
         {
             var row = rows[i];
-            bool selected = !((Image)Game.Get(row, "buttonImage")).color.Equals(Game.Get(row, "defaultColour"));
             string item = row.referencedItem ? $" x{row.quantity} value {row.valueText.text}" : "";
-            Console.WriteLine($"row {i + 1} in {row.transform.parent.name}: {row.itemText.text}{item}{(selected ? " (selected)" : "")}");
+            Console.WriteLine($"row {i + 1} in {row.transform.parent.name}: {row.itemText.text}{item}{(Selected(row) ? " (selected)" : "")}");
         }
         var dropdown = Game.TradeDropdown;
         if (dropdown && dropdown.gameObject.activeInHierarchy)

@@ -43,7 +43,7 @@ public abstract class GameTest : IDisposable
 
     protected static string[] Visible() => Game.Buttons.Where(b => b.Value.button && b.Value.button.gameObject.activeInHierarchy).Select(b => b.Key).ToArray();
     protected static bool Interactable(string button) => Game.Buttons[button].button.interactable;
-    protected static string[] Rows() => UnityEngine.Object.FindObjectsOfType<InventoryItem>().Select(r => r.itemText.text + (r.referencedItem ? " x" + r.quantity : "")).ToArray();
+    protected static string[] Rows() => Commands.Rows().Select(r => r.itemText.text + (r.referencedItem ? " x" + r.quantity : "")).ToArray();
     protected static string[] Texts(string panel) => Game.Panels.First(p => p.Key.name == panel).Value.Select(t => t.text).ToArray();
 
     protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.15f) =>

@@ -1,16 +1,11 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // Ports, ships and trade, played through the example's Map scene.
 public class PortTests : GameTest
 {
-    static bool Selected(int row)
-    {
-        var item = Object.FindObjectsOfType<InventoryItem>()[row - 1];
-        return !((Image)Game.Get(item, "buttonImage")).color.Equals(Game.Get(item, "defaultColour"));
-    }
+    static bool Selected(int row) => Commands.Selected(Commands.Rows()[row - 1]);
 
     [Fact]
     public void APortListsItsShipsAndEveryFerryApart()

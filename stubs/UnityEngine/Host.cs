@@ -109,10 +109,14 @@ namespace UnityEngine
                 if (b.destroyed) return;
             }
             bool wanted = active && b.enabled;
-            if (wanted == b.live) return;
-            b.live = wanted;
-            if (!wanted) routines.RemoveAll(r => r.owner == b);
-            Send(b, wanted ? "OnEnable" : "OnDisable");
+            if (wanted != b.live) SetLive(b, wanted);
+        }
+
+        static void SetLive(MonoBehaviour b, bool live)
+        {
+            b.live = live;
+            if (!live) routines.RemoveAll(r => r.owner == b);
+            Send(b, live ? "OnEnable" : "OnDisable");
         }
 
         internal static void RefreshTree(GameObject go)
@@ -133,12 +137,7 @@ namespace UnityEngine
                 objects.Remove(go);
                 return;
             }
-            if (o is MonoBehaviour b && b.live)
-            {
-                b.live = false;
-                routines.RemoveAll(r => r.owner == b);
-                Send(b, "OnDisable");
-            }
+            if (o is MonoBehaviour b && b.live) SetLive(b, false);
             o.destroyed = true;
             if (o is Component component)
             {
@@ -172,8 +171,8 @@ namespace UnityEngine
             {
                 copy = CloneTree(original, parent, map);
                 copy.name = original.name + "(Clone)";
-                foreach (var (from, to) in map)
-                    for (var t = from.GetType(); from is Component and not Transform && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var (from, to) in map.Where(p => p.Key is Component and not Transform))
+                    for (var t = from.GetType(); t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
                         foreach (var f in t.GetFields(Fields).Where(f => t.Assembly == typeof(Host).Assembly || Serialized(f)))
                             f.SetValue(to, Remap(f.GetValue(from), map));
             }
