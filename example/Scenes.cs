@@ -176,7 +176,7 @@ public static class Game
         Add<BoxCollider>(Make("CityLand", city), "center", new Vector3(1.5f, -0.5f, 2), "size", new Vector3(3.2f, 1, 5));
         var water = Make("CityWater", city);
         water.layer = 4;
-        Add<BoxCollider>(water, "center", new Vector3(4, -0.5f, 2), "size", new Vector3(1.8f, 1, 5));
+        Add<BoxCollider>(water, "center", new Vector3(4, -0.5f, 1.5f), "size", new Vector3(1.8f, 1, 4)); // the grid's far corner is over nothing
         var vignette = new Texture2D(8, 8);
         for (int x = 0; x < 8; x++)
             for (int y = 0; y < 8; y++)

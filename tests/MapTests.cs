@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -41,6 +42,14 @@ public class MapTests : GameTest
         Near(new Vector3(1.5f, 0, -8), Player.transform.position);
         Assert.Equal(Place("Eastport"), Player.selectedDestination);
         Assert.Equal(new[] { "land", "leave", "ship_leave", "map_ship", "save", "load" }, Visible());
+
+        Place("Eastport").transform.position = new Vector3(-8, 0, -8); // no port that the sea reaches
+        Place("Northport").transform.position = new Vector3(-8, 0, 8);
+        Run("hold ctrl");
+        Click(new Vector3(-6, 0, -6));
+        Run("release ctrl", "wait 20");
+        Assert.Equal(3, ((List<Vector3>)Game.Get(PathFinder.Instance, "positions")).Count);
+        Near(new Vector3(1.5f, 0, -8), Player.transform.position);
     }
 
     [Fact]

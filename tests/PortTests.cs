@@ -132,5 +132,6 @@ public class PortTests : GameTest
 
         Run("press ship_leave");
         Assert.Equal(new[] { "Ground" }, dropdown.options.Select(o => o.text));
+        Assert.Same(Game.InventoryManager.GetComponent<Inventory>(), Game.Get(Game.InventoryManager, "opposingInventory"));
     }
 }

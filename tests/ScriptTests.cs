@@ -70,7 +70,7 @@ public class ScriptTests : GameTest
     }
 
     [Fact]
-    public void PoolHandsItsObjectsOutInTurnAndWarnsOfAnUnknownTag()
+    public void PoolHandsItsObjectsOutInTurnWarnsOfAnUnknownTagAndStaysTheOnlyOne()
     {
         var managers = new GameObject("managers");
         managers.SetActive(false);
@@ -87,5 +87,11 @@ public class ScriptTests : GameTest
 
         Assert.Null(pools.SpawnFromPool("barrel"));
         Assert.Contains("Warning: Pool with tag: barrel doesn't exist.", Output);
+
+        new GameObject("second").AddComponent<PoolManager>();
+        var finder = managers.AddComponent<PathFinder>();
+        new GameObject("second").AddComponent<PathFinder>();
+        Assert.Same(pools, PoolManager.Instance);
+        Assert.Same(finder, PathFinder.Instance);
     }
 }

@@ -40,6 +40,8 @@ public class TownTests : GameTest
 
         Run("hold w", "wait 50", "release w", "wait 50");
         Assert.True(walker.position.z > 1);
+        Run("hold d", "wait 50", "release d", "wait 50"); // to the camera's right
+        Assert.True(walker.position.x > 1);
         Run("hold space", "release space", "wait 5");
         Assert.True(walker.position.y > 1.1f);
         Run("wait 80");
@@ -75,7 +77,8 @@ public class TownTests : GameTest
     public void GeneratePlacesPooledStructuresOnLandAndHidesTheFormerSet()
     {
         EnterTown();
-        Assert.Contains("6", Output.Split('\n').Select(l => l.Trim())); // the canvas size the city prints
+        Assert.Equal(3, (int)Game.Get(Game.City, "canvasSize")); // the grid is 3 x 3
+        Assert.Equal(6, ((List<Vector3>)Game.Get(Game.City, "raycastedVertices")).Count); // all on land, past the corner over nothing
         var structures = (List<GameObject>)Game.Get(Game.City, "structures");
         Run("press generate");
         var first = structures = (List<GameObject>)Game.Get(Game.City, "structures");

@@ -44,11 +44,11 @@ public class ProceduralCity : MonoBehaviour
 
     void Start()
     {
-        subdivision.Subdivide(raycaster);
         // new generation
         structures = new List<GameObject>();
         // add all of the vertices to the list apply to list and cast rays down vertices
         CacheVertices();
+        subdivision.Subdivide(raycaster);
         // uses ray to find terrain vertices
         CastRays();
         // checks how many are next to the neighbour
@@ -97,7 +97,7 @@ public class ProceduralCity : MonoBehaviour
             //raycast down and set float val to the y
             RaycastHit hit;
             if(!Physics.Raycast(vertexList[i], Vector3.down, out hit, float.PositiveInfinity, ~0))
-                return;
+                continue;
 
             switch (hit.collider.gameObject.layer)
             {

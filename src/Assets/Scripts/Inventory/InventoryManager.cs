@@ -94,7 +94,7 @@ public class InventoryManager : MonoBehaviour
                 return;
             }
             mainCanvas.RemoveOptionFromDropdown(tradeDropdown, "Ship");
-            opposingInventory = availableTradePartners[availableTradePartners.Count - 1];
+            opposingInventory = availableTradePartners[0];
             tradeDropdown.value--;
 
             if(addedShipIndex >= availableTradePartners.Count) {return;}

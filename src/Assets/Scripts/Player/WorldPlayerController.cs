@@ -66,7 +66,7 @@ public class WorldPlayerController : MonoBehaviour
         Vector3 targetVelocity = new Vector3(movementInput.x, 0, movementInput.y);
 
         targetVelocity *= movementSpeed;
-        targetVelocity = transform.TransformDirection(targetVelocity);
+        targetVelocity = firstPerson ? transform.TransformDirection(targetVelocity) : Quaternion.Euler(0f, cam.eulerAngles.y, 0f) * targetVelocity;
 
         Vector3 velocityChange = (targetVelocity - currentVelocity) * Time.deltaTime;
         velocityChange = Vector3.ClampMagnitude(velocityChange, maxForce);

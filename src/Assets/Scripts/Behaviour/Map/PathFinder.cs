@@ -12,7 +12,7 @@ public class PathFinder : MonoBehaviour
 
     void Awake() 
     {
-        if (Instance != null && Instance != this) Destroy(this);
+        if (Instance != null && Instance != this) { Destroy(this); return; }
         Instance = this;
     }
 
@@ -48,13 +48,14 @@ public class PathFinder : MonoBehaviour
                 for (int i = 0; i < ports.Count; i ++)
                 {
                     Destination port = ports[i];
-                    if (SelectedDestination == port) continue;
+                    if (SelectedDestination == port || positions.Contains(port.transform.position)) continue;
                     Vector3 direction = port.transform.position - end;
                     float dist = direction.sqrMagnitude;
                     if (dist > closestPortDist) continue;
                     closestPortDist = dist;
                     closestPort = port;
                 }
+                if (closestPort == SelectedDestination) yield break;
                 SelectedDestination = closestPort;
                 end = closestPort.transform.position;
                 agent.CalculatePath(end, navMeshPath); 

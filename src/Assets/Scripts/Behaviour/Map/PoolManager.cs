@@ -9,7 +9,7 @@ public class PoolManager : MonoBehaviour
 
     void Awake() 
     {
-        if (Instance != null && Instance != this) Destroy(this);
+        if (Instance != null && Instance != this) { Destroy(this); return; }
         Instance = this;
     }
 
