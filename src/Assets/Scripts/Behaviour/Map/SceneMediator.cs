@@ -65,7 +65,7 @@ public class SceneMediator : MonoBehaviour
 
     public void LoadSave()
     {
-        if (info.playerLocation == new Vector3(0, 0, 0)) 
+        if (info.playerLocation == Vector3.zero) 
         {
             string playerData = File.ReadAllText(path + "savedFile.json");
             info = JsonUtility.FromJson<PlayerInfo>(playerData);
@@ -149,9 +149,7 @@ public class SceneMediator : MonoBehaviour
             return;
         }
 
-        AsyncOperation unloadOperation = new();
-        
-        unloadOperation = SceneManager.UnloadSceneAsync(SceneToLoad);
+        AsyncOperation unloadOperation = SceneManager.UnloadSceneAsync(SceneToLoad);
 
         unloadOperation.completed += loadMap;
 
