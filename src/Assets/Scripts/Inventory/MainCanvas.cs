@@ -115,11 +115,11 @@ public class MainCanvas : MonoBehaviour
 
     #region Dropdown Helpers
     public void AddOptionToDropdown(TMP_Dropdown dropdown, string optionText) {
-        List<TMP_Dropdown.OptionData> temp = new List<TMP_Dropdown.OptionData>();
+        List<TMP_Dropdown.OptionData> options = new List<TMP_Dropdown.OptionData>();
         TMP_Dropdown.OptionData data = new TMP_Dropdown.OptionData();
         data.text = optionText;
-        temp.Add(data);
-        dropdown.AddOptions(temp);
+        options.Add(data);
+        dropdown.AddOptions(options);
     }
 
     public void RemoveOptionFromDropdown(TMP_Dropdown dropdown, string optionText) {

@@ -37,7 +37,7 @@ public class MapPlayer : MonoBehaviour
         {
             playerVessel = value;
             shipOfInterest = null;
-            if (!isNPC) MPC.UpdateVessel();
+            if (!isNPC) playerController.UpdateVessel();
         }
     }
 
@@ -65,11 +65,11 @@ public class MapPlayer : MonoBehaviour
     }
 
     bool isNPC; 
-    MapPlayerController MPC;
+    MapPlayerController playerController;
     void Awake()
     {
         agent = GetComponent<NavMeshAgent>();
-        isNPC = !TryGetComponent<MapPlayerController>(out MPC);
+        isNPC = !TryGetComponent<MapPlayerController>(out playerController);
     }
 
     void OnEnable()
@@ -120,6 +120,6 @@ public class MapPlayer : MonoBehaviour
             if (destination != selectedDestination) yield break;
             yield return null;
         }
-        if (!isNPC) MPC.ShowDestinationScreen(destination);
+        if (!isNPC) playerController.ShowDestinationScreen(destination);
     }
 }
