@@ -83,6 +83,6 @@ public class InventoryItem : MonoBehaviour
     void OnDisable() {
         if(!isToggleGroup) {return;}
         resetState();
-        MainCanvas.shipItemAction -= this.HandleState;
+        MainCanvas.shipItemAction -= HandleState;
     }
 }

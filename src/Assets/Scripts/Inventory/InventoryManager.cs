@@ -120,7 +120,7 @@ public class InventoryManager : MonoBehaviour
     {
         //We need this index to 0 to help us 
         availableTradePartners = new List<Inventory>();
-        Inventory newInventory =  this.gameObject.AddComponent<Inventory>();
+        Inventory newInventory = gameObject.AddComponent<Inventory>();
         newInventory.ResetContents();
         newInventory.setSize(0);
         availableTradePartners.Add(newInventory);

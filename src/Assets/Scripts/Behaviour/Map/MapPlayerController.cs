@@ -24,9 +24,8 @@ public class MapPlayerController : MonoBehaviour
         if (destination.getDestinationType() == destinationTypes.ship)
         {
             player.shipOfInterest = destination.GetComponent<Ship>();
-            bool playerOnLand = player.onLand;
             bool playerOwns = player.shipOfInterest.ownedBy(player.GetIdentity());
-            if (playerOnLand)
+            if (player.onLand)
             {
                 if (playerOwns) 
                 {
