@@ -108,7 +108,7 @@ public class ProceduralCity : MonoBehaviour
                     waterVertices.Add(hit.point);
                     break;
                 default:
-                    Debug.LogWarning("The city you're trying to place overlaps another, or is built " + "on nothing");
+                    Debug.LogWarning("The city you're trying to place overlaps another, or is built on nothing");
                     break;
             }
 
